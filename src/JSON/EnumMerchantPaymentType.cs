@@ -1,0 +1,14 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+
+namespace Resto.Front.Api.LorraNix.JSON
+{
+    [JsonConverter(typeof(StringEnumConverter))]
+    public enum EnumMerchantPaymentType
+    {
+        CASH,
+        CARD,
+        CHECQUE,
+        GIFTCARD
+    }
+}

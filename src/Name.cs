@@ -1,0 +1,7 @@
+namespace Resto.Front.Api.LorraNix
+{
+    internal static class Name
+    {
+        internal const string PluginName = "NormeRo Service";
+    }
+}

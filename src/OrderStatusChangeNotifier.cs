@@ -1,0 +1,317 @@
+using Newtonsoft.Json;
+using Resto.Front.Api.Data.Orders;
+using Resto.Front.Api.LorraNix.JSON;
+using Resto.Front.Api.LorraNix.JSON.Requests;
+using Resto.Front.Api.LorraNix.XML;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Item = Resto.Front.Api.LorraNix.JSON.Requests.Item;
+
+namespace Resto.Front.Api.LorraNix
+{
+    internal sealed partial class OrderStatusChangeNotifier
+    {
+        private void DoOrderDeletedOrStorned(IOrder order, string Action)
+        {
+            PluginHelpers.LogDebug(Action + " started.");
+            PluginHelpers.WriteLog(order);
+
+            var e_payments = order.Payments.Where(e => e.Type.Kind.Equals(Data.Payments.PaymentTypeKind.External) || e.Type.Kind.Equals(Data.Payments.PaymentTypeKind.Card));
+            if (!e_payments.Any())
+            {
+                PluginContext.Log.Warn($"{Action} {order.Id}  haven't external payments.");
+                return;
+            }
+            PluginContext.Log.Info($"{Action} {order.Id}  have {order.Payments.Where(e => e.Type.Kind.Equals(Data.Payments.PaymentTypeKind.Card) || e.Type.Kind.Equals(Data.Payments.PaymentTypeKind.External)).Count()} external payments.");
+            var guid = PluginHelpers.FluxOrders.GetLastFluxId(order.Id);
+            var merchantRequest = new MerchantRequest()
+            {
+                Id = order.Id,
+                Latitude = PluginHelpers.MerchantSettings.Latitude,
+                Longitude = PluginHelpers.MerchantSettings.Longitude,
+                MerchantId = PluginHelpers.MerchantSettings.MerchantId,
+                Status = EnumMerchantStatus.SETTLED,
+                StoreId = PluginHelpers.MerchantSettings.StoreId,
+                StoreName = PluginHelpers.MerchantSettings.StoreName,
+                TerminalId = terminal.Id.ToString(),
+            };
+            merchantRequest.TransactionDate = ((order.CloseTime ?? DateTime.Now).AddSeconds(2)).ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.FFZ");
+            merchantRequest.Amount = (long)((decimal)-100 * (decimal)order.ResultSum);
+            merchantRequest.Tax = 0;
+            merchantRequest.Currency = PluginHelpers.MerchantSettings.Currency;
+            merchantRequest.Address = new Address()
+            {
+                Country = PluginHelpers.MerchantSettings.Country,
+                Locality = PluginHelpers.MerchantSettings.Locality,
+                PostalCode = PluginHelpers.MerchantSettings.PostalCode,
+                Region = PluginHelpers.MerchantSettings.Region,
+                StreetAddress = PluginHelpers.MerchantSettings.StreetAddress
+            };
+            merchantRequest.Items = new List<Item>();
+
+            PluginHelpers.LogDebug(Action + ". Fulfill products.");
+            foreach (var orderItem in order.Items)
+            {
+                if (orderItem.Deleted)
+                    continue;
+                if (orderItem is IOrderProductItem product)
+                {
+                    merchantRequest.Items.Add(Item.ProductToItem(
+                            product.Id,
+                            product.Product.Name,
+                            product.Product.Category?.Name ?? String.Empty,
+                            product.Price,
+                            product.ResultSum,
+                            product.Amount,
+                            product.TaxPercent ?? 0,
+                            product.Product.Number,
+                            product.Product.MeasuringUnitName,
+                            guid
+                        )
+                    );
+                    if (product.AssignedModifiers.Any())
+                    {
+                        foreach (var modifier in product.AssignedModifiers)
+                        {
+                            merchantRequest.Items.Add(Item.ProductToItem(
+                                    modifier.Id,
+                                modifier.Product.Name,
+                                    modifier.Product.Category?.Name ?? String.Empty,
+                                    modifier.Price,
+                                    modifier.ResultSum,
+                                    modifier.Amount,
+                                    modifier.TaxPercent ?? 0,
+                                    modifier.Product.Number,
+                                    modifier.Product.MeasuringUnitName,
+                                    guid
+                            ));
+                            merchantRequest.Tax += (long)((decimal)-100 * Math.Round(modifier.ResultSum * (modifier.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
+                        }
+                    }
+                    merchantRequest.Tax += (long)((decimal)-100 * Math.Round(product.ResultSum * (product.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
+                }
+                else if (orderItem is IOrderCompoundItem coumpound && !coumpound.Deleted)
+                {
+                    decimal multiplicator = coumpound.SecondaryComponent == null ? 1.0m : 0.5m;
+                    if (coumpound.PrimaryComponent != null)
+                    {
+                        var primaryComponent = coumpound.PrimaryComponent;
+                        merchantRequest.Items.Add(Item.ProductToItem(
+                                primaryComponent.Id,
+                            primaryComponent.Product.Name,
+                                primaryComponent.Product.Category?.Name ?? String.Empty,
+                                primaryComponent.Price,
+                                primaryComponent.ResultSum,
+                                multiplicator,
+                                primaryComponent.TaxPercent ?? 0,
+                                primaryComponent.Product.Number,
+                                primaryComponent.Product.MeasuringUnitName,
+                                guid
+                        ));
+
+                        if (primaryComponent.Modifiers.Any())
+                        {
+                            foreach (var modifier in primaryComponent.Modifiers)
+                            {
+                                merchantRequest.Items.Add(Item.ProductToItem(
+                                        modifier.Id,
+                                    modifier.Product.Name,
+                                        modifier.Product.Category?.Name ?? String.Empty,
+                                        modifier.Price,
+                                        modifier.ResultSum,
+                                        modifier.Amount,
+                                        modifier.TaxPercent ?? 0,
+                                        modifier.Product.Number,
+                                        modifier.Product.MeasuringUnitName,
+                                        guid
+                                ));
+                                merchantRequest.Tax += (long)((decimal)-100 * Math.Round(modifier.ResultSum * (modifier.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
+                            }
+                        }
+                        if (coumpound.CommonModifiers.Any())
+                        {
+                            foreach (var modifier in coumpound.CommonModifiers)
+                            {
+                                merchantRequest.Items.Add(Item.ProductToItem(
+                                        modifier.Id,
+                                    modifier.Product.Name,
+                                        modifier.Product.Category?.Name ?? String.Empty,
+                                        modifier.Price,
+                                        modifier.ResultSum,
+                                        modifier.Amount,
+                                        modifier.TaxPercent ?? 0,
+                                        modifier.Product.Number,
+                                        modifier.Product.MeasuringUnitName,
+                                        guid
+                                ));
+                                merchantRequest.Tax += (long)((decimal)-100 * Math.Round(modifier.ResultSum * (modifier.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
+                            }
+                        }
+                        merchantRequest.Tax += (long)((decimal)-100 * Math.Round(primaryComponent.ResultSum * (primaryComponent.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
+                    }
+                    if (coumpound.SecondaryComponent != null)
+                    {
+                        var secondaryComponent = coumpound.SecondaryComponent;
+                        merchantRequest.Items.Add(Item.ProductToItem(
+                                secondaryComponent.Id,
+                            secondaryComponent.Product.Name,
+                                secondaryComponent.Product.Category?.Name ?? String.Empty,
+                                secondaryComponent.Price,
+                                secondaryComponent.ResultSum,
+                                multiplicator,
+                                secondaryComponent.TaxPercent ?? 0,
+                                secondaryComponent.Product.Number,
+                                secondaryComponent.Product.MeasuringUnitName,
+                                guid
+                        ));
+                        if (secondaryComponent.Modifiers.Any())
+                        {
+                            foreach (var modifier in secondaryComponent.Modifiers)
+                            {
+                                merchantRequest.Items.Add(Item.ProductToItem(
+                                        modifier.Id,
+                                    modifier.Product.Name,
+                                        modifier.Product.Category?.Name ?? String.Empty,
+                                        modifier.Price,
+                                        modifier.ResultSum,
+                                        modifier.Amount,
+                                        modifier.TaxPercent ?? 0,
+                                        modifier.Product.Number,
+                                        modifier.Product.MeasuringUnitName,
+                                        guid
+                                ));
+                                merchantRequest.Tax += (long)((decimal)-100 * Math.Round(modifier.ResultSum * (modifier.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
+                            }
+                        }
+                        merchantRequest.Tax += (long)((decimal)-100 * Math.Round(secondaryComponent.ResultSum * (secondaryComponent.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
+                    }
+                }
+            }
+            PluginHelpers.LogDebug(Action + ". Fulfill payments.");
+            merchantRequest.Payments = new List<Payment>(DoMerchantPayments(order, true));
+
+            if (merchantRequest != null)
+            {
+                PluginContext.Log.Info($"{Action} Try Send transaction {merchantRequest.Id}");
+                commandExecutor.SendTransaction(merchantRequest);
+            }
+            else
+            {
+                PluginContext.Log.Error(Action + " Merchant request wrong.");
+                PluginHelpers.WriteLog(merchantRequest);
+            }
+            PluginHelpers.LogDebug(Action + " finished.");
+        }
+
+        private List<Item> DoMerchantDiscount(IOrder order)
+        {
+            List<Item> merchantItems = new List<Item>();
+            foreach (var discount in order.Discounts)
+            {
+                if (!discount.DiscountType.Deleted && discount.DiscountType.IsActive)
+                {
+                    merchantItems.Add(Item.ProductToItem(
+                        discount.DiscountType.Id,
+                        discount.DiscountType.Name,
+                            string.Empty,
+                            0,
+                            0,
+                            1,
+                            0,
+                            discount.DiscountType.Id.ToString(), string.Empty
+                    ));
+                }
+            }
+
+            return merchantItems;
+        }
+
+        private List<Payment> DoMerchantPayments(IOrder order, bool refund)
+        {
+            List<Payment> merchantPayments = new List<Payment>();
+            PaymentStatus paymentStatus = PaymentStatus.Confirmed;
+            int sign = 1;
+            if (refund)
+            {
+                paymentStatus = PaymentStatus.Refunded;
+                sign = -1;
+            }
+            foreach (var payment in order.Payments)
+            {
+                if (payment.Status == paymentStatus)
+                {
+                    Payment pay = new Payment()
+                    {
+                        Amount = (long)(sign * 100 * payment.Sum),
+                        Timestamp = DateTime.Now.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.FFZ"),
+                    };
+                    Data.Payments.PaymentTypeKind type = payment.Type.Kind;
+                    switch (type)
+                    {
+                        case Data.Payments.PaymentTypeKind.External:
+                            if (payment.AdditionalData is Data.Payments.ExternalPaymentItemAdditionalData additionalData)
+                            {
+                                try
+                                {
+                                    AuthData customData = additionalData.CustomData.XmlDeserializeFromString<AuthData>();
+                                    pay.Type = EnumMerchantPaymentType.CARD;
+                                    pay.Card = new Card()
+                                    {
+                                        AuthCode = customData.AuthCode,
+                                        Bin = customData.Bin,
+                                        LastFour = customData.LastFour,
+                                        Scheme = customData.Scheme,
+                                    };
+                                    pay.Method = customData.Method;
+                                    pay.Amount = (long)(sign * 100 * payment.Sum);
+                                }
+                                catch
+                                {
+                                    pay.Type = EnumMerchantPaymentType.CASH;
+                                    pay.Amount = (long)(sign * 100 * payment.Sum);
+                                }
+                            }
+                            break;
+                        case Data.Payments.PaymentTypeKind.Card:
+                            pay.Type = EnumMerchantPaymentType.CASH;
+                            pay.Amount = (long)(sign * 100 * payment.Sum);
+                            break;
+                        case Data.Payments.PaymentTypeKind.Voucher:
+                            pay.Type = EnumMerchantPaymentType.GIFTCARD;
+                            pay.Amount = (long)(sign * 100 * payment.Sum);
+                            break;
+                        default:
+                            pay.Type = EnumMerchantPaymentType.CASH;
+                            decimal amounFromSums = order.ResultSum - order.Payments.Where(s => !s.Type.Kind.Equals(Data.Payments.PaymentTypeKind.Cash)).Sum(s => s.Sum);
+                            pay.Amount = (long)(sign * 100 * amounFromSums);
+                            break;
+                    }
+                    var enQuery = merchantPayments.Where(s => s.Type.Equals(pay.Type)).ToList();
+                    if (enQuery.Any())
+                    {
+                        if (pay.Type.Equals(EnumMerchantPaymentType.CARD))
+                        {
+                            Payment existingPayment = enQuery.FirstOrDefault(ac => ac.Card.AuthCode.Equals(pay.Card.AuthCode));
+                            if (existingPayment != null)
+                            {
+                                existingPayment.Amount += pay.Amount;
+                            }
+                            else
+                            {
+                                merchantPayments.Add(pay);
+                            }
+                        }
+                        else
+                            enQuery[0].Amount += pay.Amount;
+                    }
+                    else
+                        merchantPayments.Add(pay);
+                }
+            }
+
+            return merchantPayments;
+        }
+
+    }
+}
