@@ -80,8 +80,8 @@ namespace Resto.Front.Api.LorraNix
         private bool IsSavedOnCurrentTerminal(IOrder order)
         {
             Guid currentId = order.LastChangedTerminalId;
-            PluginHelpers.LogDebug($"IsSavedOnCurrentTerminal. {terminal.Equals(currentId)}", true);
-            return terminal.Equals(currentId);
+            PluginHelpers.LogDebug($"IsSavedOnCurrentTerminal. {terminal.Id.Equals(currentId)}", true);
+            return terminal.Id.Equals(currentId);
         }
 
 

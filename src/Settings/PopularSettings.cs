@@ -93,6 +93,18 @@ namespace Resto.Front.Api.LorraNix.Settings
         [JsonProperty(NullValueHandling = NullValueHandling.Ignore)]
         [DefaultValue(false)]
         public bool TestHost;
+
+        /// <summary>
+        /// Base address of the NormeRo live host
+        /// </summary>
+        [JsonProperty(NullValueHandling = NullValueHandling.Ignore)]
+        public string LiveHostUrl;
+
+        /// <summary>
+        /// Base address of the NormeRo test host
+        /// </summary>
+        [JsonProperty(NullValueHandling = NullValueHandling.Ignore)]
+        public string TestHostUrl;
         #endregion
 
         #region constructors
@@ -113,6 +125,8 @@ namespace Resto.Front.Api.LorraNix.Settings
             Currency = "GBP";
             DebugMode = false;
             TimeOut = 15;
+            LiveHostUrl = string.Empty;
+            TestHostUrl = string.Empty;
         }
 
         public PopularSettings(PopularSettings popularSettings) : this()
@@ -132,6 +146,8 @@ namespace Resto.Front.Api.LorraNix.Settings
             Currency = popularSettings.Currency;
             DebugMode = popularSettings.DebugMode;
             TimeOut = popularSettings.TimeOut;
+            LiveHostUrl = popularSettings.LiveHostUrl;
+            TestHostUrl = popularSettings.TestHostUrl;
         }
         #endregion
     }

@@ -8,7 +8,7 @@ namespace Resto.Front.Api.LorraNix.Settings
     internal static class PopularSettingsFactory
     {
         #region public methods
-        private static readonly string configFileName = PluginContext.Integration.GetConfigsDirectoryPath() + "\\ClientData.conf";
+        private static readonly string configFileName = Path.Combine(PluginContext.Integration.GetConfigsDirectoryPath(), "ClientData.conf");
         internal static void Load()
         {
             PluginHelpers.MerchantSettings = new PopularSettings();

@@ -39,51 +39,51 @@ namespace Resto.Front.Api.LorraNix.JSON.Requests
         [JsonProperty("return", DefaultValueHandling = DefaultValueHandling.Include, NullValueHandling = NullValueHandling.Ignore)]
         public Return Return { get; set; }
 
-        public static Item ProductToItem(Guid productId, 
-                                        string productName,
-                                        string productCategory,
-                                        decimal? productPrice,
-                                        decimal? productResultSum,
-                                        decimal? productAmount,
-                                        decimal? productTaxtPercent,
-                                        string productNumber,
-                                        string productMeasuringName,
-                                        Guid? orderStornedGuid = null)
+        public static Item ProductToItem(Guid id, 
+                                        string name,
+                                        string code,
+                                        decimal? price,
+                                        decimal? total,
+                                        decimal? qty,
+                                        decimal? vatRate,
+                                        string vatNumber,
+                                        string unitNumber,
+                                        Guid? guid = null)
         {
-            long stornoCoeff = orderStornedGuid != null ? -100 : 100;
-            if (productMeasuringName == "pors" || productMeasuringName == "serv" || productMeasuringName == "порц")
+            long stornoCoeff = guid != null ? -100 : 100;
+            if (unitNumber == "pors" || unitNumber == "serv" || unitNumber == "порц")
             {
-                productMeasuringName = string.Empty;
+                unitNumber = string.Empty;
             }
             Item productItem = new Item
             {
-                Id = productId.ToString(),
-                Description = productName,
-                Category = productCategory,
-                Sku = productNumber,
-                Quantity = productAmount,
-                Unit = productMeasuringName,
-                TotalAmount = (long)(stornoCoeff * (productResultSum ?? 0M)),
-                TotalTaxAmount = (long)(stornoCoeff * Math.Round((productResultSum ?? 0m) / (1 + (productTaxtPercent ?? 0m) / 100), 2, MidpointRounding.ToEven)),
+                Id = id.ToString(),
+                Description = name,
+                Category = code,
+                Sku = vatNumber,
+                Quantity = qty,
+                Unit = unitNumber,
+                TotalAmount = (long)(stornoCoeff * (total ?? 0M)),
+                TotalTaxAmount = (long)(stornoCoeff * Math.Round((total ?? 0m) / (1 + (vatRate ?? 0m) / 100), 2, MidpointRounding.ToEven)),
             };
-            if (productAmount != null && productResultSum != null)
+            if (qty != null && total != null)
             {
-                productItem.Price = (long?)(stornoCoeff * productResultSum / productAmount);
-                decimal tax = Math.Round((productResultSum ?? 0m) / (productAmount ?? 0m) / (1 + (productTaxtPercent ?? 0m) / 100), 2, MidpointRounding.ToEven);
+                productItem.Price = (long?)(stornoCoeff * total / qty);
+                decimal tax = Math.Round((total ?? 0m) / (qty ?? 0m) / (1 + (vatRate ?? 0m) / 100), 2, MidpointRounding.ToEven);
                 productItem.Tax = (long)(stornoCoeff * tax);
             }
             //Скидки или наценки
-            if (productPrice * productAmount != productResultSum)
+            if (price * qty != total)
             {
-                decimal sumDelta = productResultSum - productPrice * productAmount ?? 0;
+                decimal sumDelta = total - price * qty ?? 0;
                 string sumDeltaText = sumDelta < 0 ? "Discount" : "Surcharge";
                 productItem.Modifications = new List<Item>
                 {
                     ProductToItem(Guid.NewGuid(),
                                 sumDeltaText,
                                 sumDeltaText,
-                                (productResultSum - productPrice * productAmount),
-                                (productResultSum - productPrice * productAmount),
+                                (total - price * qty),
+                                (total - price * qty),
                                 1m,
                                 0m,
                                 string.Empty,
@@ -91,9 +91,9 @@ namespace Resto.Front.Api.LorraNix.JSON.Requests
                 };
             }
             //Стронирование
-            if (orderStornedGuid != null)
+            if (guid != null)
             {
-                productItem.Return = new Return { OriginalTransactionId = orderStornedGuid.ToString() };
+                productItem.Return = new Return { OriginalTransactionId = guid.ToString() };
             }
             return productItem;
         }

@@ -106,7 +106,6 @@ namespace Resto.Front.Api.LorraNix.JSON.Requests
         /// Payment Status
         /// </summary>
         [JsonProperty("status",
-         DefaultValueHandling = DefaultValueHandling.Ignore,
          NullValueHandling = NullValueHandling.Ignore,
          ItemConverterType = typeof(StringEnumConverter))]
         public EnumMerchantStatus Status { get; set; }

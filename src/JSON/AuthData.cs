@@ -2,7 +2,7 @@ using Newtonsoft.Json;
 
 namespace Resto.Front.Api.LorraNix.JSON
 {
-    public class AdditionalData
+    public class AuthData
     {
         /// <summary>
         /// AuthCode
