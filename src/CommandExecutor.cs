@@ -85,7 +85,7 @@ namespace Resto.Front.Api.LorraNix
                         catch (JsonException)
                         {
                         }
-                        ShowError($"NormeRo answered {(int)response.StatusCode} to {path}: {error?.Code} {error?.Message} {error?.Details ?? (error == null ? answer : null)}");
+                        ShowError($"NormeRo answered {(int)response.StatusCode} to {path}: {(error == null ? answer : $"{error.Code} {error.Message} {error.Details}")}");
                     }
                 }
             }

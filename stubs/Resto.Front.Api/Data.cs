@@ -67,7 +67,6 @@ namespace Resto.Front.Api.Data.Orders
     public enum OrderStatus
     {
         New,
-        Bill,
         Closed,
         Deleted,
     }
@@ -166,7 +165,6 @@ namespace Resto.Front.Api.Data.Payments
         Card,
         External,
         Voucher,
-        Credit,
     }
 
     public interface IPaymentType
