@@ -17,7 +17,7 @@ namespace Resto.Front.Api.LorraNix.Settings
             {
                 try
                 {
-                    PluginHelpers.MerchantSettings = JsonConvert.DeserializeObject<PopularSettings>(System.IO.File.ReadAllText(configFileName));
+                    PluginHelpers.MerchantSettings = JsonConvert.DeserializeObject<PopularSettings>(System.IO.File.ReadAllText(configFileName)) ?? throw new JsonException("ClientData.conf is empty");
                     PluginHelpers.LogDebug(Language.OK_MerchantConfigurationLoadSuccessfull);
                     PluginContext.Log.Info("Plugin configuration loaded.");
                 }

@@ -33,6 +33,18 @@ namespace Resto.Front.Api.LorraNix.Tests
         }
 
         [Fact]
+        public void EmptyClientDataConfIsReportedAndTheMerchantMenuStillSavesAChange()
+        {
+            System.IO.File.WriteAllText(ConfigPath, "");
+            Start(Answers("1", "2", "M-9", "y", "", ""));
+
+            Host.Execute("menu");
+
+            Assert.Equal("M-9", (string)Settings["MerchantId"]);
+            Assert.Contains("[ERROR MESSAGE] NormeRo Service: ERR -", FrontOutput.ToString());
+        }
+
+        [Fact]
         public void ClientMenuKeepsTheCredentialsEncryptedAcrossARestart()
         {
             Start(Answers("2", "2", "new-client", "y", "3", "new-secret", "y", "1", "", ""));
