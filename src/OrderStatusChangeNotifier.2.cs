@@ -93,7 +93,7 @@ namespace Resto.Front.Api.LorraNix
                     ));
                     if (product.AssignedModifiers.Any())
                     {
-                        var modifications = new List<Item>();
+                        var modifications = merchantRequest.Items.Last().Modifications ?? new List<Item>();
                         foreach (var modifier in product.AssignedModifiers)
                         {
                             modifications.Add(Item.ProductToItem(
@@ -137,7 +137,7 @@ namespace Resto.Front.Api.LorraNix
 
                         if (primaryComponent.Modifiers.Any())
                         {
-                            var modifications = new List<Item>();
+                            var modifications = merchantRequest.Items.Last().Modifications ?? new List<Item>();
                             foreach (var modifier in primaryComponent.Modifiers)
                             {
                                 modifications.Add(Item.ProductToItem(
@@ -159,7 +159,7 @@ namespace Resto.Front.Api.LorraNix
                         }
                         if (coumpound.CommonModifiers.Any())
                         {
-                            var modifications = new List<Item>();
+                            var modifications = merchantRequest.Items.Last().Modifications ?? new List<Item>();
                             foreach (var modifier in coumpound.CommonModifiers)
                             {
                                 modifications.Add(Item.ProductToItem(
@@ -198,7 +198,7 @@ namespace Resto.Front.Api.LorraNix
 
                         if (secondaryComponent.Modifiers.Any())
                         {
-                            var modifications = new List<Item>();
+                            var modifications = merchantRequest.Items.Last().Modifications ?? new List<Item>();
                             foreach (var modifier in secondaryComponent.Modifiers)
                             {
                                 modifications.Add(Item.ProductToItem(

@@ -237,6 +237,7 @@ namespace Resto.Front.Api.LorraNix
                 paymentStatus = PaymentStatus.Refunded;
                 sign = -1;
             }
+            decimal cashLeft = order.ResultSum - order.Payments.Where(s => s.Status == paymentStatus && !s.Type.Kind.Equals(Data.Payments.PaymentTypeKind.Cash)).Sum(s => s.Sum);
             foreach (var payment in order.Payments)
             {
                 if (payment.Status == paymentStatus)
@@ -283,7 +284,8 @@ namespace Resto.Front.Api.LorraNix
                             break;
                         default:
                             pay.Type = EnumMerchantPaymentType.CASH;
-                            decimal amounFromSums = order.ResultSum - order.Payments.Where(s => !s.Type.Kind.Equals(Data.Payments.PaymentTypeKind.Cash)).Sum(s => s.Sum);
+                            decimal amounFromSums = Math.Min(payment.Sum, cashLeft);
+                            cashLeft -= amounFromSums;
                             pay.Amount = (long)(sign * 100 * amounFromSums);
                             break;
                     }

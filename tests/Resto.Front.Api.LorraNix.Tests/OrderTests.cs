@@ -47,6 +47,7 @@ namespace Resto.Front.Api.LorraNix.Tests
             Assert.Equal(464, (long)transaction["tax"]);
             Assert.Equal(new[] { "Borscht", "Kvass", "Margherita", "Pepperoni" }, transaction["items"].Select(i => (string)i["description"]));
             Assert.Equal("Sour cream", (string)transaction["items"][0]["modifications"][0]["description"]);
+            Assert.Equal("167:83", $"{transaction["items"][0]["totalTaxAmount"]}:{transaction["items"][0]["tax"]}");
             Assert.Equal("Extra cheese", (string)transaction["items"][2]["modifications"][0]["description"]);
             var payment = Assert.Single(transaction["payments"]);
             Assert.Equal("CARD", (string)payment["type"]);
@@ -68,6 +69,8 @@ namespace Resto.Front.Api.LorraNix.Tests
             Assert.Equal(-464, (long)refund["tax"]);
             Assert.All(refund["items"], i => Assert.Equal(saleId, (string)i["return"]["originalTransactionId"]));
             Assert.Equal(-1000, (long)refund["items"][0]["totalAmount"]);
+            var kvass = refund["items"].Single(i => (string)i["description"] == "Kvass");
+            Assert.Equal("-270 Discount:30", $"{kvass["totalAmount"]} {kvass["modifications"][0]["description"]}:{kvass["modifications"][0]["totalAmount"]}");
             Assert.Equal(-2320, (long)Assert.Single(refund["payments"])["amount"]);
         }
 
@@ -103,6 +106,31 @@ namespace Resto.Front.Api.LorraNix.Tests
 
             var payments = Assert.Single(Transactions)["payments"];
             Assert.Equal(new[] { "AAA:1820", "BBB:500" }, payments.Select(p => $"{p["card"]["authCode"]}:{p["amount"]}"));
+        }
+
+        [Fact]
+        public void CashPaymentsAreReportedOnceAsTheCashPart()
+        {
+            Host.Execute("order " + SampleWith(o => o["payments"] = new JArray(ExternalPayment(13.20m, Auth("AAA")),
+                JObject.FromObject(new { type = new { kind = "Cash" }, status = "Confirmed", sum = 4m }),
+                JObject.FromObject(new { type = new { kind = "Cash" }, status = "Confirmed", sum = 6m }))));
+
+            var payments = Assert.Single(Transactions)["payments"];
+            Assert.Equal(new[] { "CARD:1320", "CASH:1000" }, payments.Select(p => $"{p["type"]}:{p["amount"]}"));
+        }
+
+        [Fact]
+        public void ComponentKeepsItsDiscountItsModifiersAndTheCommonModifiers()
+        {
+            Host.Execute("order " + SampleWith(o =>
+            {
+                var primary = o["items"][3]["primaryComponent"];
+                primary["resultSum"] = 3.50m;
+                primary["modifiers"] = new JArray(JObject.FromObject(new { id = Guid.NewGuid(), price = 0.5m, amount = 1m, resultSum = 0.5m, taxPercent = 20m, product = new { name = "Basil", number = "903" } }));
+            }));
+
+            var margherita = Assert.Single(Transactions)["items"][2];
+            Assert.Equal(new[] { "Discount", "Basil", "Extra cheese" }, margherita["modifications"].Select(m => (string)m["description"]));
         }
 
         [Fact]

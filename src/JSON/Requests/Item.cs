@@ -64,12 +64,12 @@ namespace Resto.Front.Api.LorraNix.JSON.Requests
                 Quantity = qty,
                 Unit = unitNumber,
                 TotalAmount = (long)(stornoCoeff * (total ?? 0M)),
-                TotalTaxAmount = (long)(stornoCoeff * Math.Round((total ?? 0m) / (1 + (vatRate ?? 0m) / 100), 2, MidpointRounding.ToEven)),
+                TotalTaxAmount = (long)(stornoCoeff * Math.Round((total ?? 0m) * (vatRate ?? 0m) / (100 + (vatRate ?? 0m)), 2, MidpointRounding.ToEven)),
             };
             if (qty != null && total != null)
             {
                 productItem.Price = (long?)(stornoCoeff * total / qty);
-                decimal tax = Math.Round((total ?? 0m) / (qty ?? 0m) / (1 + (vatRate ?? 0m) / 100), 2, MidpointRounding.ToEven);
+                decimal tax = Math.Round((total ?? 0m) / (qty ?? 0m) * (vatRate ?? 0m) / (100 + (vatRate ?? 0m)), 2, MidpointRounding.ToEven);
                 productItem.Tax = (long)(stornoCoeff * tax);
             }
             //Скидки или наценки
@@ -87,7 +87,8 @@ namespace Resto.Front.Api.LorraNix.JSON.Requests
                                 1m,
                                 0m,
                                 string.Empty,
-                                string.Empty)
+                                string.Empty,
+                                guid)
                 };
             }
             //Стронирование
