@@ -88,12 +88,12 @@ namespace Resto.Front.Api.LorraNix
                         string newLatitudeStr;
                         do
                         {
-                            newLatitudeStr = viewManager.ShowKeyboard($"{Language.MerchantMenuLatitude}, e.g. {55.75222}", PluginHelpers.MerchantSettings?.Latitude.ToString(), false, 12, false, false);
+                            newLatitudeStr = viewManager.ShowKeyboard($"{Language.MerchantMenuLatitude}, e.g. 55.75222", PluginHelpers.MerchantSettings?.Latitude?.ToString(CultureInfo.InvariantCulture), false, 12, false, false);
                             if (string.IsNullOrEmpty(newLatitudeStr)) break;
                             if (!decimal.TryParse(newLatitudeStr, NumberStyles.Any, CultureInfo.InvariantCulture, out newLatitude))
-                                viewManager.ShowErrorPopup($"{Language.EM_VariableShouldBeDecimal}, e.g. {55.75222}");
-                            else if (newLatitude > 180 || newLatitude < -180)
-                                viewManager.ShowErrorPopup($"Variable should be more or equal -180 or less or euqal 180.");
+                                viewManager.ShowErrorPopup($"{Language.EM_VariableShouldBeDecimal}, e.g. 55.75222");
+                            else if (newLatitude > 90 || newLatitude < -90)
+                                viewManager.ShowErrorPopup($"Variable should be more or equal -90 or less or euqal 90.");
                             else
                                 break;
                         } while (true);
@@ -109,10 +109,10 @@ namespace Resto.Front.Api.LorraNix
                         string newLongitudeStr;
                         do
                         {
-                            newLongitudeStr = viewManager.ShowKeyboard($"{Language.MerchantMenuLongitude}, e.g. {37.61556}", PluginHelpers.MerchantSettings?.Longitude.ToString(), false, 12, false, false);
+                            newLongitudeStr = viewManager.ShowKeyboard($"{Language.MerchantMenuLongitude}, e.g. 37.61556", PluginHelpers.MerchantSettings?.Longitude?.ToString(CultureInfo.InvariantCulture), false, 12, false, false);
                             if (string.IsNullOrEmpty(newLongitudeStr)) break;
                             if (!decimal.TryParse(newLongitudeStr, NumberStyles.Any, CultureInfo.InvariantCulture, out newLongitude))
-                                viewManager.ShowErrorPopup($"{Language.EM_VariableShouldBeDecimal}, e.g. {37.61556}");
+                                viewManager.ShowErrorPopup($"{Language.EM_VariableShouldBeDecimal}, e.g. 37.61556");
                             else if (newLongitude > 180 || newLongitude < -180)
                                 viewManager.ShowErrorPopup($"Variable should be more or equal -180 or less or euqal 180.");
                             else
@@ -200,7 +200,7 @@ namespace Resto.Front.Api.LorraNix
                         while (currencyIndex < 0 && string.IsNullOrEmpty(PluginHelpers.MerchantSettings.Currency));
                         if (currencyIndex < 0 && !string.IsNullOrEmpty(PluginHelpers.MerchantSettings.Currency))
                             currencyIndex = currencyList.IndexOf(PluginHelpers.MerchantSettings?.Currency ?? "GBP");
-                        if ((string.IsNullOrEmpty(PluginHelpers.MerchantSettings.Currency) || !PluginHelpers.MerchantSettings.Currency.Equals(currencyList[currencyIndex])) && AreYouSureYesNo(viewManager, Language.MerchantMenuCurrency))
+                        if (currencyIndex >= 0 && (string.IsNullOrEmpty(PluginHelpers.MerchantSettings.Currency) || !PluginHelpers.MerchantSettings.Currency.Equals(currencyList[currencyIndex])) && AreYouSureYesNo(viewManager, Language.MerchantMenuCurrency))
                         {
                             PluginContext.Log.Info($"User {PluginHelpers.CurrentUser} changed \"{Language.MerchantMenuCurrency}\" from \"{PluginHelpers.MerchantSettings.Currency}\" to \"{currencyList[currencyIndex]}\"");
                             merchantSetttings.Currency = currencyList[currencyIndex];

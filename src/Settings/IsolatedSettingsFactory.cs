@@ -20,7 +20,7 @@ namespace Resto.Front.Api.LorraNix.Settings
             // Set PluginIsolatedSettings empty value
             PluginHelpers.IsolatedSettings = new PluginIsolatedSettings();
 
-            IsolatedStorageFile isolatedStore = IsolatedStorageFile.GetMachineStoreForAssembly();
+            using IsolatedStorageFile isolatedStore = IsolatedStorageFile.GetMachineStoreForAssembly();
             if (isolatedStore.GetFileNames(isolatedFileName).Length > 0)
             {
                 PluginHelpers.LogDebug("Isolated file " + isolatedFileName + " found.");
@@ -44,8 +44,9 @@ namespace Resto.Front.Api.LorraNix.Settings
                                 success = true;
                             }
                         }
-                        catch
+                        catch (Exception e)
                         {
+                            PluginContext.Log.Error($"{Language.ConfigurationReadUnsuccessfulRead}: {e.Message}");
                             success = false;
                         }
                     }
