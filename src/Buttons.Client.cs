@@ -26,44 +26,44 @@ namespace Resto.Front.Api.LorraNix
                 };
 
                 buttonChoose = viewManager.ShowChooserPopup("NormeRo Service", menuItem, this.menuSelect);
-                var merchantSetttings = PluginHelpers.IsolatedSettings ?? new PluginIsolatedSettings();
+                var isolatedSettings = PluginHelpers.IsolatedSettings ?? new PluginIsolatedSettings();
 
                 switch (buttonChoose?.Id)
                 {
                     case 20001:
                         PluginContext.Log.Info($"User {PluginHelpers.CurrentUser} call {Language.MenuClientShowSHA256} menu");
                         PluginContext.Operations.TryGetReceiptChequePrinter(true);
-                        viewManager.ShowOkPopup(Language.MenuClientShowSHA256, this.ComputeSha256Hash(merchantSetttings.ClientId + merchantSetttings.ClientSecret));
+                        viewManager.ShowOkPopup(Language.MenuClientShowSHA256, this.ComputeSha256Hash(isolatedSettings.ClientId + isolatedSettings.ClientSecret));
                         break;
 
                     case 20002:
                         PluginContext.Log.Info($"User {PluginHelpers.CurrentUser} call {Language.MenuClientClientId} menu");
-                        string newMerchantId = viewManager.ShowKeyboard(Language.MenuClientClientId, merchantSetttings?.ClientId ?? string.Empty, false, 60, false, true);
-                        if (newMerchantId?.Equals(merchantSetttings.ClientId) == false && AreYouSureYesNo(viewManager, Language.MenuClientClientId))
+                        string newClientId = viewManager.ShowKeyboard(Language.MenuClientClientId, isolatedSettings?.ClientId ?? string.Empty, false, 60, false, true);
+                        if (newClientId?.Equals(isolatedSettings.ClientId) == false && AreYouSureYesNo(viewManager, Language.MenuClientClientId))
                         {
-                            merchantSetttings.ClientId = newMerchantId;
+                            isolatedSettings.ClientId = newClientId;
                             PluginContext.Log.Warn($"User {PluginHelpers.CurrentUser} changed ClientId");
                         }
                         break;
 
                     case 20003:
                         PluginContext.Log.Info($"User {PluginHelpers.CurrentUser} call {Language.MenuClientClientSecret} menu");
-                        string newMerchantSecret = viewManager.ShowKeyboard(Language.MenuClientClientSecret, merchantSetttings.ClientSecret, false, 60, false, true);
-                        if (newMerchantSecret?.Equals(merchantSetttings.ClientSecret) == false && AreYouSureYesNo(viewManager, Language.MenuClientClientSecret))
+                        string newClientSecret = viewManager.ShowKeyboard(Language.MenuClientClientSecret, isolatedSettings.ClientSecret, false, 60, false, true);
+                        if (newClientSecret?.Equals(isolatedSettings.ClientSecret) == false && AreYouSureYesNo(viewManager, Language.MenuClientClientSecret))
                         {
-                            merchantSetttings.ClientSecret = newMerchantSecret;
+                            isolatedSettings.ClientSecret = newClientSecret;
                             PluginContext.Log.Warn($"User {PluginHelpers.CurrentUser} changed ClientSecret");
                         }
                         break;
                 }
-                IsolatedSettingsFactory.Save(merchantSetttings);
+                IsolatedSettingsFactory.Save(isolatedSettings);
                 
             } while (buttonChoose != null);
             this.LorraNixMenu(viewManager,receiptPrinter);
         }
-        private bool AreYouSureYesNo(IViewManager viewManager, string MenuItem)
+        private bool AreYouSureYesNo(IViewManager viewManager, string menuItem)
         {
-            return viewManager.ShowYesNoPopup(MenuItem, string.Format(Language.AreYouSureThatYouWouldLikeChange, MenuItem));
+            return viewManager.ShowYesNoPopup(menuItem, string.Format(Language.AreYouSureThatYouWouldLikeChange, menuItem));
         }
         
         private string ComputeSha256Hash(string rawData)

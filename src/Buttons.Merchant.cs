@@ -19,7 +19,7 @@ namespace Resto.Front.Api.LorraNix
             do
             {
                 PopularSettingsFactory.Load();
-                var merchantSetttings = new PopularSettings(PluginHelpers.MerchantSettings);
+                var merchantSettings = new PopularSettings(PluginHelpers.MerchantSettings);
                 var menuItem = new List<NormeRoButtonMenu>
                 {
                     new NormeRoButtonMenu(10001, Language.MerchantMenuShowRestarauntInfo),
@@ -61,7 +61,7 @@ namespace Resto.Front.Api.LorraNix
                         if ((string.IsNullOrEmpty(PluginHelpers.MerchantSettings.MerchantId) || !PluginHelpers.MerchantSettings.MerchantId.Equals(newMerchantId)) && AreYouSureYesNo(viewManager, Language.MerchantMenuMerchantId))
                         {
                             PluginContext.Log.Info($"User {PluginHelpers.CurrentUser} changed \"{Language.MerchantMenuMerchantId}\" from \"{PluginHelpers.MerchantSettings.MerchantId}\" to \"{newMerchantId}\"");
-                            merchantSetttings.MerchantId = newMerchantId;
+                            merchantSettings.MerchantId = newMerchantId;
                         }
                         break;
 
@@ -70,7 +70,7 @@ namespace Resto.Front.Api.LorraNix
                         if ((string.IsNullOrEmpty(PluginHelpers.MerchantSettings.StoreId) || !PluginHelpers.MerchantSettings.StoreId.Equals(newStoreId)) && AreYouSureYesNo(viewManager, Language.MerchantMenuStoreId))
                         {
                             PluginContext.Log.Info($"User {PluginHelpers.CurrentUser} changed \"{Language.MerchantMenuStoreId}\" from \"{PluginHelpers.MerchantSettings.StoreId}\" to \"{newStoreId}\"");
-                            merchantSetttings.StoreId = newStoreId;
+                            merchantSettings.StoreId = newStoreId;
                         }
                         break;
 
@@ -79,7 +79,7 @@ namespace Resto.Front.Api.LorraNix
                         if ((string.IsNullOrEmpty(PluginHelpers.MerchantSettings.StoreName) || !PluginHelpers.MerchantSettings.StoreName.Equals(newStoreName)) && AreYouSureYesNo(viewManager, Language.MerchantMenuStoreName))
                         {
                             PluginContext.Log.Info($"User {PluginHelpers.CurrentUser} changed \"{Language.MerchantMenuStoreName}\" from \"{PluginHelpers.MerchantSettings.StoreName}\" to \"{newStoreName}\"");
-                            merchantSetttings.StoreName = newStoreName;
+                            merchantSettings.StoreName = newStoreName;
                         }
                         break;
 
@@ -100,7 +100,7 @@ namespace Resto.Front.Api.LorraNix
                         if (!string.IsNullOrEmpty(newLatitudeStr) && PluginHelpers.MerchantSettings.Latitude != newLatitude && AreYouSureYesNo(viewManager, Language.MerchantMenuLatitude))
                         {
                             PluginContext.Log.Info($"User {PluginHelpers.CurrentUser} changed \"{Language.MerchantMenuLatitude}\" from \"{PluginHelpers.MerchantSettings.Latitude}\" to \"{newLatitude}\"");
-                            merchantSetttings.Latitude = newLatitude;
+                            merchantSettings.Latitude = newLatitude;
                         }
                         break;
 
@@ -121,7 +121,7 @@ namespace Resto.Front.Api.LorraNix
                         if (!string.IsNullOrEmpty(newLongitudeStr) && PluginHelpers.MerchantSettings.Longitude != newLongitude && AreYouSureYesNo(viewManager, Language.MerchantMenuLongitude))
                         {
                             PluginContext.Log.Info($"User {PluginHelpers.CurrentUser} changed \"{Language.MerchantMenuLongitude}\" from \"{PluginHelpers.MerchantSettings.Longitude}\" to \"{newLongitude}\"");
-                            merchantSetttings.Longitude = newLongitude;
+                            merchantSettings.Longitude = newLongitude;
                         }
                         break;
 
@@ -130,7 +130,7 @@ namespace Resto.Front.Api.LorraNix
                         if ((string.IsNullOrEmpty(PluginHelpers.MerchantSettings.Country) || !PluginHelpers.MerchantSettings.Country.Equals(newCountry)) && this.AreYouSureYesNo(viewManager, Language.MerchantMenuCountry))
                         {
                             PluginContext.Log.Info($"User {PluginHelpers.CurrentUser} changed \"{Language.MerchantMenuCountry}\" from \"{PluginHelpers.MerchantSettings.Country}\" to \"{newCountry}\"");
-                            merchantSetttings.Country = newCountry;
+                            merchantSettings.Country = newCountry;
                         }
                         break;
 
@@ -139,7 +139,7 @@ namespace Resto.Front.Api.LorraNix
                         if ((string.IsNullOrEmpty(PluginHelpers.MerchantSettings.Region) || !PluginHelpers.MerchantSettings.Region.Equals(newRegion)) && this.AreYouSureYesNo(viewManager, Language.MerchantMenuRegion))
                         {
                             PluginContext.Log.Info($"User {PluginHelpers.CurrentUser} changed \"{Language.MerchantMenuRegion}\" from \"{PluginHelpers.MerchantSettings.Region}\" to \"{newRegion}\"");
-                            merchantSetttings.Region = newRegion;
+                            merchantSettings.Region = newRegion;
                         }
                         break;
 
@@ -148,7 +148,7 @@ namespace Resto.Front.Api.LorraNix
                         if ((string.IsNullOrEmpty(PluginHelpers.MerchantSettings.PostalCode) || !PluginHelpers.MerchantSettings.PostalCode.Equals(newPostalCode)) && this.AreYouSureYesNo(viewManager, Language.MerchantMenuPostalCode))
                         {
                             PluginContext.Log.Info($"User {PluginHelpers.CurrentUser} changed \"{Language.MerchantMenuPostalCode}\" from \"{PluginHelpers.MerchantSettings.PostalCode}\" to \"{newPostalCode}\"");
-                            merchantSetttings.PostalCode = newPostalCode;
+                            merchantSettings.PostalCode = newPostalCode;
                         }
                         break;
 
@@ -157,7 +157,7 @@ namespace Resto.Front.Api.LorraNix
                         if ((string.IsNullOrEmpty(PluginHelpers.MerchantSettings.Locality) || !PluginHelpers.MerchantSettings.Locality.Equals(newLocality)) && this.AreYouSureYesNo(viewManager, Language.MerchantMenuLocality))
                         {
                             PluginContext.Log.Info($"User {PluginHelpers.CurrentUser} changed \"{Language.MerchantMenuLocality}\" from \"{PluginHelpers.MerchantSettings.Locality}\" to \"{newLocality}\"");
-                            merchantSetttings.Locality = newLocality;
+                            merchantSettings.Locality = newLocality;
                         }
                         break;
 
@@ -166,7 +166,7 @@ namespace Resto.Front.Api.LorraNix
                         if ((string.IsNullOrEmpty(PluginHelpers.MerchantSettings.StreetAddress) || !PluginHelpers.MerchantSettings.StreetAddress.Equals(newStreetAddress)) && this.AreYouSureYesNo(viewManager, Language.MerchantMenuStreetAddress))
                         {
                             PluginContext.Log.Info($"User {PluginHelpers.CurrentUser} changed \"{Language.MerchantMenuStreetAddress}\" from \"{PluginHelpers.MerchantSettings.StreetAddress}\" to \"{newStreetAddress}\"");
-                            merchantSetttings.StreetAddress = newStreetAddress;
+                            merchantSettings.StreetAddress = newStreetAddress;
                         }
                         break;
 
@@ -203,11 +203,11 @@ namespace Resto.Front.Api.LorraNix
                         if (currencyIndex >= 0 && (string.IsNullOrEmpty(PluginHelpers.MerchantSettings.Currency) || !PluginHelpers.MerchantSettings.Currency.Equals(currencyList[currencyIndex])) && AreYouSureYesNo(viewManager, Language.MerchantMenuCurrency))
                         {
                             PluginContext.Log.Info($"User {PluginHelpers.CurrentUser} changed \"{Language.MerchantMenuCurrency}\" from \"{PluginHelpers.MerchantSettings.Currency}\" to \"{currencyList[currencyIndex]}\"");
-                            merchantSetttings.Currency = currencyList[currencyIndex];
+                            merchantSettings.Currency = currencyList[currencyIndex];
                         }
                         break;
                 }
-                PopularSettingsFactory.Save(merchantSetttings);
+                PopularSettingsFactory.Save(merchantSettings);
             }
             while (buttonChoose != null);
         }

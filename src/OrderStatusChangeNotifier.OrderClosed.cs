@@ -44,10 +44,10 @@ namespace Resto.Front.Api.LorraNix
                 return;
             }
             PluginContext.Log.Info($"OnOrderClosed {order.Id}  have {order.Payments.Where(e => e.Type.Kind.Equals(Data.Payments.PaymentTypeKind.Card) || e.Type.Kind.Equals(Data.Payments.PaymentTypeKind.External)).Count()} external payments.");
-            Guid guid = PluginHelpers.FluxOrders.AddOrder(order.Id);
+            Guid transactionId = PluginHelpers.FluxOrders.AddOrder(order.Id);
             var merchantRequest = new MerchantRequest()
             {
-                Id = guid,
+                Id = transactionId,
                 Latitude = PluginHelpers.MerchantSettings.Latitude,
                 Longitude = PluginHelpers.MerchantSettings.Longitude,
                 MerchantId = PluginHelpers.MerchantSettings.MerchantId,
@@ -82,14 +82,14 @@ namespace Resto.Front.Api.LorraNix
                     merchantRequest.Items.Add(Item.ProductToItem(
                             id: product.Id,
                             name: product.Product.Name,
-                            code: product.Product.Category?.Name ?? String.Empty,
+                            category: product.Product.Category?.Name ?? String.Empty,
                             price: product.Price,
                             total: product.ResultSum,
                             qty: product.Amount,
                             vatRate: product.TaxPercent ?? 0,
-                            vatNumber: product.Product.Number,
-                            unitNumber: product.Product.MeasuringUnitName,
-                            guid: null
+                            sku: product.Product.Number,
+                            unit: product.Product.MeasuringUnitName,
+                            originalTransactionId: null
                     ));
                     if (product.AssignedModifiers.Any())
                     {
@@ -99,14 +99,14 @@ namespace Resto.Front.Api.LorraNix
                             modifications.Add(Item.ProductToItem(
                                     id: modifier.Id,
                                     name: modifier.Product.Name,
-                                    code: modifier.Product.Category?.Name ?? String.Empty,
+                                    category: modifier.Product.Category?.Name ?? String.Empty,
                                     price: modifier.Price,
                                     total: modifier.ResultSum,
                                     qty: modifier.Amount,
                                     vatRate: modifier.TaxPercent ?? 0,
-                                    vatNumber: modifier.Product.Number,
-                                    unitNumber: modifier.Product.MeasuringUnitName,
-                                    guid: null
+                                    sku: modifier.Product.Number,
+                                    unit: modifier.Product.MeasuringUnitName,
+                                    originalTransactionId: null
                             ));
                             merchantRequest.Tax += (long)((decimal)100 * Math.Round(modifier.ResultSum * (modifier.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
                         }
@@ -114,25 +114,25 @@ namespace Resto.Front.Api.LorraNix
                     }
                     merchantRequest.Tax += (long)((decimal)100 * Math.Round(product.ResultSum * (product.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
                 }
-                else if (orderItem is IOrderCompoundItem coumpound)
+                else if (orderItem is IOrderCompoundItem compound)
                 {
-                    if (coumpound.Deleted)
+                    if (compound.Deleted)
                         continue;
-                    decimal multiplicator = coumpound.SecondaryComponent == null ? 1.0m : 0.5m;
-                    if (coumpound.PrimaryComponent != null)
+                    decimal multiplicator = compound.SecondaryComponent == null ? 1.0m : 0.5m;
+                    if (compound.PrimaryComponent != null)
                     {
-                        var primaryComponent = coumpound.PrimaryComponent;
+                        var primaryComponent = compound.PrimaryComponent;
                         merchantRequest.Items.Add(Item.ProductToItem(
                                 id: primaryComponent.Id,
                                 name: primaryComponent.Product.Name,
-                                code: primaryComponent.Product.Category?.Name ?? String.Empty,
+                                category: primaryComponent.Product.Category?.Name ?? String.Empty,
                                 price: primaryComponent.Price,
                                 total: primaryComponent.ResultSum,
                                 qty: multiplicator,
                                 vatRate: primaryComponent.TaxPercent ?? 0,
-                                vatNumber: primaryComponent.Product.Number,
-                                unitNumber: primaryComponent.Product.MeasuringUnitName,
-                                guid: null
+                                sku: primaryComponent.Product.Number,
+                                unit: primaryComponent.Product.MeasuringUnitName,
+                                originalTransactionId: null
                         ));
 
                         if (primaryComponent.Modifiers.Any())
@@ -143,36 +143,36 @@ namespace Resto.Front.Api.LorraNix
                                 modifications.Add(Item.ProductToItem(
                                         id: modifier.Id,
                                         name: modifier.Product.Name,
-                                        code: modifier.Product.Category?.Name ?? String.Empty,
+                                        category: modifier.Product.Category?.Name ?? String.Empty,
                                         price: modifier.Price,
                                         total: modifier.ResultSum,
                                         qty: modifier.Amount,
                                         vatRate: modifier.TaxPercent ?? 0,
-                                        vatNumber: modifier.Product.Number,
-                                        unitNumber: modifier.Product.MeasuringUnitName,
-                                        guid: null
+                                        sku: modifier.Product.Number,
+                                        unit: modifier.Product.MeasuringUnitName,
+                                        originalTransactionId: null
 
                                 ));
                                 merchantRequest.Tax += (long)((decimal)100 * Math.Round(modifier.ResultSum * (modifier.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
                             }
                             merchantRequest.Items.Last().Modifications = new List<Item>(modifications);
                         }
-                        if (coumpound.CommonModifiers.Any())
+                        if (compound.CommonModifiers.Any())
                         {
                             var modifications = merchantRequest.Items.Last().Modifications ?? new List<Item>();
-                            foreach (var modifier in coumpound.CommonModifiers)
+                            foreach (var modifier in compound.CommonModifiers)
                             {
                                 modifications.Add(Item.ProductToItem(
                                         id: modifier.Id,
                                         name: modifier.Product.Name,
-                                        code: modifier.Product.Category?.Name ?? String.Empty,
+                                        category: modifier.Product.Category?.Name ?? String.Empty,
                                         price: modifier.Price,
                                         total: modifier.ResultSum,
                                         qty: modifier.Amount,
                                         vatRate: modifier.TaxPercent ?? 0,
-                                        vatNumber: modifier.Product.Number,
-                                        unitNumber: modifier.Product.MeasuringUnitName,
-                                        guid: null
+                                        sku: modifier.Product.Number,
+                                        unit: modifier.Product.MeasuringUnitName,
+                                        originalTransactionId: null
                                 ));
                                 merchantRequest.Tax += (long)((decimal)100 * Math.Round(modifier.ResultSum * (modifier.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
                             }
@@ -180,20 +180,20 @@ namespace Resto.Front.Api.LorraNix
                         }
                         merchantRequest.Tax += (long)((decimal)100 * Math.Round(primaryComponent.ResultSum * (primaryComponent.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
                     }
-                    if (coumpound.SecondaryComponent != null)
+                    if (compound.SecondaryComponent != null)
                     {
-                        var secondaryComponent = coumpound.SecondaryComponent;
+                        var secondaryComponent = compound.SecondaryComponent;
                         merchantRequest.Items.Add(Item.ProductToItem(
                                 id: secondaryComponent.Id,
                                 name: secondaryComponent.Product.Name,
-                                code: secondaryComponent.Product.Category?.Name ?? String.Empty,
+                                category: secondaryComponent.Product.Category?.Name ?? String.Empty,
                                 price: secondaryComponent.Price,
                                 total: secondaryComponent.ResultSum,
                                 qty: multiplicator,
                                 vatRate: secondaryComponent.TaxPercent ?? 0,
-                                vatNumber: secondaryComponent.Product.Number,
-                                unitNumber: secondaryComponent.Product.MeasuringUnitName,
-                                guid: null
+                                sku: secondaryComponent.Product.Number,
+                                unit: secondaryComponent.Product.MeasuringUnitName,
+                                originalTransactionId: null
                         ));
 
                         if (secondaryComponent.Modifiers.Any())
@@ -204,14 +204,14 @@ namespace Resto.Front.Api.LorraNix
                                 modifications.Add(Item.ProductToItem(
                                         id: modifier.Id,
                                         name: modifier.Product.Name,
-                                        code: modifier.Product.Category?.Name ?? String.Empty,
+                                        category: modifier.Product.Category?.Name ?? String.Empty,
                                         price: modifier.Price,
                                         total: modifier.ResultSum,
                                         qty: modifier.Amount,
                                         vatRate: modifier.TaxPercent ?? 0,
-                                        vatNumber: modifier.Product.Number,
-                                        unitNumber: modifier.Product.MeasuringUnitName,
-                                        guid: null
+                                        sku: modifier.Product.Number,
+                                        unit: modifier.Product.MeasuringUnitName,
+                                        originalTransactionId: null
                                 ));
                                 merchantRequest.Tax += (long)((decimal)100 * Math.Round(modifier.ResultSum * (modifier.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
                             }

@@ -33,8 +33,8 @@ namespace Resto.Front.Api.LorraNix
             commandExecutor.Authenticate(true);
             PluginContext.Log.Info("OrderStatusChangeNotifier authentication success.");
             terminal = PluginContext.Operations.GetHostTerminal();
-            IReadOnlyList<IOrder> lists = PluginContext.Operations.GetOrders(false, false);
-            var deletedAndStornedOrderIds = lists.Where(o => o.Status == OrderStatus.Deleted).Select(o => o.Id).ToList();
+            IReadOnlyList<IOrder> orders = PluginContext.Operations.GetOrders(false, false);
+            var deletedAndStornedOrderIds = orders.Where(o => o.Status == OrderStatus.Deleted).Select(o => o.Id).ToList();
 
 
             subscriptions.Push(PluginContext.Notifications.BeforeDeleteOrder.Subscribe(x =>
@@ -51,7 +51,7 @@ namespace Resto.Front.Api.LorraNix
                 return;
             }
 
-            var closedOrderIds = lists.Where(o => o.Status == OrderStatus.Closed).Select(o => o.Id).ToList();
+            var closedOrderIds = orders.Where(o => o.Status == OrderStatus.Closed).Select(o => o.Id).ToList();
 
             subscriptions.Push(PluginContext.Notifications.OrderChanged
                 .Select(e => e.Entity)

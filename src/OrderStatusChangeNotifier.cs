@@ -12,19 +12,19 @@ namespace Resto.Front.Api.LorraNix
 {
     internal sealed partial class OrderStatusChangeNotifier
     {
-        private void DoOrderDeletedOrStorned(IOrder order, string Action)
+        private void DoOrderDeletedOrStorned(IOrder order, string action)
         {
-            PluginHelpers.LogDebug(Action + " started.");
+            PluginHelpers.LogDebug(action + " started.");
             PluginHelpers.WriteLog(order);
 
             var e_payments = order.Payments.Where(e => e.Type.Kind.Equals(Data.Payments.PaymentTypeKind.External) || e.Type.Kind.Equals(Data.Payments.PaymentTypeKind.Card));
             if (!e_payments.Any())
             {
-                PluginContext.Log.Warn($"{Action} {order.Id}  haven't external payments.");
+                PluginContext.Log.Warn($"{action} {order.Id}  haven't external payments.");
                 return;
             }
-            PluginContext.Log.Info($"{Action} {order.Id}  have {order.Payments.Where(e => e.Type.Kind.Equals(Data.Payments.PaymentTypeKind.Card) || e.Type.Kind.Equals(Data.Payments.PaymentTypeKind.External)).Count()} external payments.");
-            var guid = PluginHelpers.FluxOrders.GetLastFluxId(order.Id);
+            PluginContext.Log.Info($"{action} {order.Id}  have {order.Payments.Where(e => e.Type.Kind.Equals(Data.Payments.PaymentTypeKind.Card) || e.Type.Kind.Equals(Data.Payments.PaymentTypeKind.External)).Count()} external payments.");
+            var originalTransactionId = PluginHelpers.FluxOrders.GetLastFluxId(order.Id);
             var merchantRequest = new MerchantRequest()
             {
                 Id = order.Id,
@@ -50,7 +50,7 @@ namespace Resto.Front.Api.LorraNix
             };
             merchantRequest.Items = new List<Item>();
 
-            PluginHelpers.LogDebug(Action + ". Fulfill products.");
+            PluginHelpers.LogDebug(action + ". Fulfill products.");
             foreach (var orderItem in order.Items)
             {
                 if (orderItem.Deleted)
@@ -67,7 +67,7 @@ namespace Resto.Front.Api.LorraNix
                             product.TaxPercent ?? 0,
                             product.Product.Number,
                             product.Product.MeasuringUnitName,
-                            guid
+                            originalTransactionId
                         )
                     );
                     if (product.AssignedModifiers.Any())
@@ -84,19 +84,19 @@ namespace Resto.Front.Api.LorraNix
                                     modifier.TaxPercent ?? 0,
                                     modifier.Product.Number,
                                     modifier.Product.MeasuringUnitName,
-                                    guid
+                                    originalTransactionId
                             ));
                             merchantRequest.Tax += (long)((decimal)-100 * Math.Round(modifier.ResultSum * (modifier.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
                         }
                     }
                     merchantRequest.Tax += (long)((decimal)-100 * Math.Round(product.ResultSum * (product.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
                 }
-                else if (orderItem is IOrderCompoundItem coumpound && !coumpound.Deleted)
+                else if (orderItem is IOrderCompoundItem compound && !compound.Deleted)
                 {
-                    decimal multiplicator = coumpound.SecondaryComponent == null ? 1.0m : 0.5m;
-                    if (coumpound.PrimaryComponent != null)
+                    decimal multiplicator = compound.SecondaryComponent == null ? 1.0m : 0.5m;
+                    if (compound.PrimaryComponent != null)
                     {
-                        var primaryComponent = coumpound.PrimaryComponent;
+                        var primaryComponent = compound.PrimaryComponent;
                         merchantRequest.Items.Add(Item.ProductToItem(
                                 primaryComponent.Id,
                             primaryComponent.Product.Name,
@@ -107,7 +107,7 @@ namespace Resto.Front.Api.LorraNix
                                 primaryComponent.TaxPercent ?? 0,
                                 primaryComponent.Product.Number,
                                 primaryComponent.Product.MeasuringUnitName,
-                                guid
+                                originalTransactionId
                         ));
 
                         if (primaryComponent.Modifiers.Any())
@@ -124,14 +124,14 @@ namespace Resto.Front.Api.LorraNix
                                         modifier.TaxPercent ?? 0,
                                         modifier.Product.Number,
                                         modifier.Product.MeasuringUnitName,
-                                        guid
+                                        originalTransactionId
                                 ));
                                 merchantRequest.Tax += (long)((decimal)-100 * Math.Round(modifier.ResultSum * (modifier.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
                             }
                         }
-                        if (coumpound.CommonModifiers.Any())
+                        if (compound.CommonModifiers.Any())
                         {
-                            foreach (var modifier in coumpound.CommonModifiers)
+                            foreach (var modifier in compound.CommonModifiers)
                             {
                                 merchantRequest.Items.Add(Item.ProductToItem(
                                         modifier.Id,
@@ -143,16 +143,16 @@ namespace Resto.Front.Api.LorraNix
                                         modifier.TaxPercent ?? 0,
                                         modifier.Product.Number,
                                         modifier.Product.MeasuringUnitName,
-                                        guid
+                                        originalTransactionId
                                 ));
                                 merchantRequest.Tax += (long)((decimal)-100 * Math.Round(modifier.ResultSum * (modifier.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
                             }
                         }
                         merchantRequest.Tax += (long)((decimal)-100 * Math.Round(primaryComponent.ResultSum * (primaryComponent.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
                     }
-                    if (coumpound.SecondaryComponent != null)
+                    if (compound.SecondaryComponent != null)
                     {
-                        var secondaryComponent = coumpound.SecondaryComponent;
+                        var secondaryComponent = compound.SecondaryComponent;
                         merchantRequest.Items.Add(Item.ProductToItem(
                                 secondaryComponent.Id,
                             secondaryComponent.Product.Name,
@@ -163,7 +163,7 @@ namespace Resto.Front.Api.LorraNix
                                 secondaryComponent.TaxPercent ?? 0,
                                 secondaryComponent.Product.Number,
                                 secondaryComponent.Product.MeasuringUnitName,
-                                guid
+                                originalTransactionId
                         ));
                         if (secondaryComponent.Modifiers.Any())
                         {
@@ -179,7 +179,7 @@ namespace Resto.Front.Api.LorraNix
                                         modifier.TaxPercent ?? 0,
                                         modifier.Product.Number,
                                         modifier.Product.MeasuringUnitName,
-                                        guid
+                                        originalTransactionId
                                 ));
                                 merchantRequest.Tax += (long)((decimal)-100 * Math.Round(modifier.ResultSum * (modifier.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
                             }
@@ -188,20 +188,20 @@ namespace Resto.Front.Api.LorraNix
                     }
                 }
             }
-            PluginHelpers.LogDebug(Action + ". Fulfill payments.");
+            PluginHelpers.LogDebug(action + ". Fulfill payments.");
             merchantRequest.Payments = new List<Payment>(DoMerchantPayments(order, true));
 
             if (merchantRequest != null)
             {
-                PluginContext.Log.Info($"{Action} Try Send transaction {merchantRequest.Id}");
+                PluginContext.Log.Info($"{action} Try Send transaction {merchantRequest.Id}");
                 commandExecutor.SendTransaction(merchantRequest);
             }
             else
             {
-                PluginContext.Log.Error(Action + " Merchant request wrong.");
+                PluginContext.Log.Error(action + " Merchant request wrong.");
                 PluginHelpers.WriteLog(merchantRequest);
             }
-            PluginHelpers.LogDebug(Action + " finished.");
+            PluginHelpers.LogDebug(action + " finished.");
         }
 
         private List<Item> DoMerchantDiscount(IOrder order)
@@ -284,17 +284,17 @@ namespace Resto.Front.Api.LorraNix
                             break;
                         default:
                             pay.Type = EnumMerchantPaymentType.CASH;
-                            decimal amounFromSums = Math.Min(payment.Sum, cashLeft);
-                            cashLeft -= amounFromSums;
-                            pay.Amount = (long)(sign * 100 * amounFromSums);
+                            decimal cashAmount = Math.Min(payment.Sum, cashLeft);
+                            cashLeft -= cashAmount;
+                            pay.Amount = (long)(sign * 100 * cashAmount);
                             break;
                     }
-                    var enQuery = merchantPayments.Where(s => s.Type.Equals(pay.Type)).ToList();
-                    if (enQuery.Any())
+                    var sameTypePayments = merchantPayments.Where(s => s.Type.Equals(pay.Type)).ToList();
+                    if (sameTypePayments.Any())
                     {
                         if (pay.Type.Equals(EnumMerchantPaymentType.CARD))
                         {
-                            Payment existingPayment = enQuery.FirstOrDefault(ac => ac.Card.AuthCode.Equals(pay.Card.AuthCode));
+                            Payment existingPayment = sameTypePayments.FirstOrDefault(ac => ac.Card.AuthCode.Equals(pay.Card.AuthCode));
                             if (existingPayment != null)
                             {
                                 existingPayment.Amount += pay.Amount;
@@ -305,7 +305,7 @@ namespace Resto.Front.Api.LorraNix
                             }
                         }
                         else
-                            enQuery[0].Amount += pay.Amount;
+                            sameTypePayments[0].Amount += pay.Amount;
                     }
                     else
                         merchantPayments.Add(pay);

@@ -41,28 +41,28 @@ namespace Resto.Front.Api.LorraNix.JSON.Requests
 
         public static Item ProductToItem(Guid id, 
                                         string name,
-                                        string code,
+                                        string category,
                                         decimal? price,
                                         decimal? total,
                                         decimal? qty,
                                         decimal? vatRate,
-                                        string vatNumber,
-                                        string unitNumber,
-                                        Guid? guid = null)
+                                        string sku,
+                                        string unit,
+                                        Guid? originalTransactionId = null)
         {
-            long stornoCoeff = guid != null ? -100 : 100;
-            if (unitNumber == "pors" || unitNumber == "serv" || unitNumber == "порц")
+            long stornoCoeff = originalTransactionId != null ? -100 : 100;
+            if (unit == "pors" || unit == "serv" || unit == "порц")
             {
-                unitNumber = string.Empty;
+                unit = string.Empty;
             }
             Item productItem = new Item
             {
                 Id = id.ToString(),
                 Description = name,
-                Category = code,
-                Sku = vatNumber,
+                Category = category,
+                Sku = sku,
                 Quantity = qty,
-                Unit = unitNumber,
+                Unit = unit,
                 TotalAmount = (long)(stornoCoeff * (total ?? 0M)),
                 TotalTaxAmount = (long)(stornoCoeff * Math.Round((total ?? 0m) * (vatRate ?? 0m) / (100 + (vatRate ?? 0m)), 2, MidpointRounding.ToEven)),
             };
@@ -88,13 +88,13 @@ namespace Resto.Front.Api.LorraNix.JSON.Requests
                                 0m,
                                 string.Empty,
                                 string.Empty,
-                                guid)
+                                originalTransactionId)
                 };
             }
             //Стронирование
-            if (guid != null)
+            if (originalTransactionId != null)
             {
-                productItem.Return = new Return { OriginalTransactionId = guid.ToString() };
+                productItem.Return = new Return { OriginalTransactionId = originalTransactionId.ToString() };
             }
             return productItem;
         }
