@@ -32,12 +32,12 @@ namespace Resto.Front.Api.LorraNix
                     new NormeRoButtonMenu(30003, Language.MenuConnectionTimeout),
                 };
 
-                buttonChoose = viewManager.ShowChooserPopup("NormeRo Service", menuItem, this.menuSelect);
+                buttonChoose = viewManager.ShowChooserPopup(Name.PluginName, menuItem, this.menuSelect);
                 switch (buttonChoose?.Id)
                 {
                     case 30001:
                         PluginHelpers.MerchantSettings.TestHost = !oldMerchantSettings.TestHost;
-                        PluginContext.Operations.AddWarningMessage("You just now changing host communication! Please restart iikoFront!", "NormeRo Service");
+                        PluginContext.Operations.AddWarningMessage("You just now changing host communication! Please restart iikoFront!", Name.PluginName);
                         PluginContext.Log.Warn($"Test host in use : {PluginHelpers.MerchantSettings.TestHost}");
                         break;
 

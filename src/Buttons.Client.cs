@@ -25,7 +25,7 @@ namespace Resto.Front.Api.LorraNix
                     new NormeRoButtonMenu(20003, Language.MenuClientClientSecret),
                 };
 
-                buttonChoose = viewManager.ShowChooserPopup("NormeRo Service", menuItem, this.menuSelect);
+                buttonChoose = viewManager.ShowChooserPopup(Name.PluginName, menuItem, this.menuSelect);
                 var isolatedSettings = PluginHelpers.IsolatedSettings ?? new PluginIsolatedSettings();
 
                 switch (buttonChoose?.Id)

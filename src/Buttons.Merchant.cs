@@ -36,7 +36,7 @@ namespace Resto.Front.Api.LorraNix
                     new NormeRoButtonMenu(10012, Language.MerchantMenuCurrency),
                 };
 
-                buttonChoose = viewManager.ShowChooserPopup("NormeRo Service", menuItem, this.menuSelect);
+                buttonChoose = viewManager.ShowChooserPopup(Name.PluginName, menuItem, this.menuSelect);
                 switch (buttonChoose?.Id)
                 {
                     case 10001:

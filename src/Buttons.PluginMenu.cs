@@ -17,7 +17,7 @@ namespace Resto.Front.Api.LorraNix
                 new NormeRoButtonMenu(20000, Language.MenuClient),
                 new NormeRoButtonMenu(30000, Language.MenuAdditionalParams),
             };
-            var buttonChoose = viewManager.ShowChooserPopup("NormeRo Service", menuItem, this.menuSelect);
+            var buttonChoose = viewManager.ShowChooserPopup(Name.PluginName, menuItem, this.menuSelect);
             switch (buttonChoose?.Id)
             {
                 case 10000:

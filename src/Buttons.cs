@@ -13,13 +13,12 @@ namespace Resto.Front.Api.LorraNix
 
         public Buttons()
         {
-            var disposables = new CompositeDisposable();
-            disposables.Add(PluginContext.Operations.AddButtonToPluginsMenu("NormeRo Service",
+            this.subscriptions = new CompositeDisposable();
+            this.subscriptions.Add(PluginContext.Operations.AddButtonToPluginsMenu(Name.PluginName,
                 e =>
                 {
                     this.LorraNixMenu(e.Item1, e.Item2);
                 }));
-            this.subscriptions = disposables;
         }
         public void Dispose()
         {

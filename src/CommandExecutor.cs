@@ -99,7 +99,7 @@ namespace Resto.Front.Api.LorraNix
         private static void ShowError(string message)
         {
             PluginContext.Log.Error(message);
-            PluginContext.Operations.AddErrorMessage(message, "NormeRo Service");
+            PluginContext.Operations.AddErrorMessage(message, Name.PluginName);
         }
     }
 }

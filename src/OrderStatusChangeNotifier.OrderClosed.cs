@@ -57,7 +57,7 @@ namespace Resto.Front.Api.LorraNix
                 TerminalId = terminal.Id.ToString(),
             };
             merchantRequest.TransactionDate = ((order.CloseTime ?? DateTime.Now).AddSeconds(2)).ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.FFZ");
-            merchantRequest.Amount = (long)((decimal)100 * (decimal)order.ResultSum);
+            merchantRequest.Amount = (long)(100 * order.ResultSum);
             merchantRequest.Tax = 0;
             merchantRequest.Currency = PluginHelpers.MerchantSettings.Currency;
             merchantRequest.Address = new Address()
@@ -108,11 +108,11 @@ namespace Resto.Front.Api.LorraNix
                                     unit: modifier.Product.MeasuringUnitName,
                                     originalTransactionId: null
                             ));
-                            merchantRequest.Tax += (long)((decimal)100 * Math.Round(modifier.ResultSum * (modifier.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
+                            merchantRequest.Tax += (long)(100 * Math.Round(modifier.ResultSum * (modifier.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
                         }
                         merchantRequest.Items.Last().Modifications = new List<Item>(modifications);
                     }
-                    merchantRequest.Tax += (long)((decimal)100 * Math.Round(product.ResultSum * (product.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
+                    merchantRequest.Tax += (long)(100 * Math.Round(product.ResultSum * (product.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
                 }
                 else if (orderItem is IOrderCompoundItem compound)
                 {
@@ -153,7 +153,7 @@ namespace Resto.Front.Api.LorraNix
                                         originalTransactionId: null
 
                                 ));
-                                merchantRequest.Tax += (long)((decimal)100 * Math.Round(modifier.ResultSum * (modifier.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
+                                merchantRequest.Tax += (long)(100 * Math.Round(modifier.ResultSum * (modifier.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
                             }
                             merchantRequest.Items.Last().Modifications = new List<Item>(modifications);
                         }
@@ -174,11 +174,11 @@ namespace Resto.Front.Api.LorraNix
                                         unit: modifier.Product.MeasuringUnitName,
                                         originalTransactionId: null
                                 ));
-                                merchantRequest.Tax += (long)((decimal)100 * Math.Round(modifier.ResultSum * (modifier.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
+                                merchantRequest.Tax += (long)(100 * Math.Round(modifier.ResultSum * (modifier.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
                             }
                             merchantRequest.Items.Last().Modifications = new List<Item>(modifications);
                         }
-                        merchantRequest.Tax += (long)((decimal)100 * Math.Round(primaryComponent.ResultSum * (primaryComponent.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
+                        merchantRequest.Tax += (long)(100 * Math.Round(primaryComponent.ResultSum * (primaryComponent.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
                     }
                     if (compound.SecondaryComponent != null)
                     {
@@ -213,11 +213,11 @@ namespace Resto.Front.Api.LorraNix
                                         unit: modifier.Product.MeasuringUnitName,
                                         originalTransactionId: null
                                 ));
-                                merchantRequest.Tax += (long)((decimal)100 * Math.Round(modifier.ResultSum * (modifier.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
+                                merchantRequest.Tax += (long)(100 * Math.Round(modifier.ResultSum * (modifier.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
                             }
                             merchantRequest.Items.Last().Modifications = new List<Item>(modifications);
                         }
-                        merchantRequest.Tax += (long)((decimal)100 * Math.Round(secondaryComponent.ResultSum * (secondaryComponent.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
+                        merchantRequest.Tax += (long)(100 * Math.Round(secondaryComponent.ResultSum * (secondaryComponent.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
                     }
                 }
             }

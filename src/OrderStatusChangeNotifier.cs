@@ -37,7 +37,7 @@ namespace Resto.Front.Api.LorraNix
                 TerminalId = terminal.Id.ToString(),
             };
             merchantRequest.TransactionDate = ((order.CloseTime ?? DateTime.Now).AddSeconds(2)).ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.FFZ");
-            merchantRequest.Amount = (long)((decimal)-100 * (decimal)order.ResultSum);
+            merchantRequest.Amount = (long)(-100 * order.ResultSum);
             merchantRequest.Tax = 0;
             merchantRequest.Currency = PluginHelpers.MerchantSettings.Currency;
             merchantRequest.Address = new Address()
@@ -86,10 +86,10 @@ namespace Resto.Front.Api.LorraNix
                                     modifier.Product.MeasuringUnitName,
                                     originalTransactionId
                             ));
-                            merchantRequest.Tax += (long)((decimal)-100 * Math.Round(modifier.ResultSum * (modifier.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
+                            merchantRequest.Tax += (long)(-100 * Math.Round(modifier.ResultSum * (modifier.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
                         }
                     }
-                    merchantRequest.Tax += (long)((decimal)-100 * Math.Round(product.ResultSum * (product.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
+                    merchantRequest.Tax += (long)(-100 * Math.Round(product.ResultSum * (product.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
                 }
                 else if (orderItem is IOrderCompoundItem compound && !compound.Deleted)
                 {
@@ -126,7 +126,7 @@ namespace Resto.Front.Api.LorraNix
                                         modifier.Product.MeasuringUnitName,
                                         originalTransactionId
                                 ));
-                                merchantRequest.Tax += (long)((decimal)-100 * Math.Round(modifier.ResultSum * (modifier.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
+                                merchantRequest.Tax += (long)(-100 * Math.Round(modifier.ResultSum * (modifier.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
                             }
                         }
                         if (compound.CommonModifiers.Any())
@@ -145,10 +145,10 @@ namespace Resto.Front.Api.LorraNix
                                         modifier.Product.MeasuringUnitName,
                                         originalTransactionId
                                 ));
-                                merchantRequest.Tax += (long)((decimal)-100 * Math.Round(modifier.ResultSum * (modifier.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
+                                merchantRequest.Tax += (long)(-100 * Math.Round(modifier.ResultSum * (modifier.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
                             }
                         }
-                        merchantRequest.Tax += (long)((decimal)-100 * Math.Round(primaryComponent.ResultSum * (primaryComponent.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
+                        merchantRequest.Tax += (long)(-100 * Math.Round(primaryComponent.ResultSum * (primaryComponent.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
                     }
                     if (compound.SecondaryComponent != null)
                     {
@@ -181,10 +181,10 @@ namespace Resto.Front.Api.LorraNix
                                         modifier.Product.MeasuringUnitName,
                                         originalTransactionId
                                 ));
-                                merchantRequest.Tax += (long)((decimal)-100 * Math.Round(modifier.ResultSum * (modifier.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
+                                merchantRequest.Tax += (long)(-100 * Math.Round(modifier.ResultSum * (modifier.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
                             }
                         }
-                        merchantRequest.Tax += (long)((decimal)-100 * Math.Round(secondaryComponent.ResultSum * (secondaryComponent.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
+                        merchantRequest.Tax += (long)(-100 * Math.Round(secondaryComponent.ResultSum * (secondaryComponent.TaxPercent ?? 0) / 100, 2, MidpointRounding.ToEven));
                     }
                 }
             }
@@ -247,8 +247,7 @@ namespace Resto.Front.Api.LorraNix
                         Amount = (long)(sign * 100 * payment.Sum),
                         Timestamp = DateTime.Now.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.FFZ"),
                     };
-                    Data.Payments.PaymentTypeKind type = payment.Type.Kind;
-                    switch (type)
+                    switch (payment.Type.Kind)
                     {
                         case Data.Payments.PaymentTypeKind.External:
                             if (payment.AdditionalData is Data.Payments.ExternalPaymentItemAdditionalData additionalData)

@@ -24,7 +24,7 @@ namespace Resto.Front.Api.LorraNix.Settings
                 catch (Exception)
                 {
                     PluginContext.Log.Error(Language.EM_MerchantConfigurationCanTBeReadPleaseReConfigure);
-                    PluginContext.Operations.AddErrorMessage(Language.EM_MerchantConfigurationCanTBeReadPleaseReConfigure, "NormeRo Service");
+                    PluginContext.Operations.AddErrorMessage(Language.EM_MerchantConfigurationCanTBeReadPleaseReConfigure, Name.PluginName);
                 }
             }
         }
@@ -43,13 +43,13 @@ namespace Resto.Front.Api.LorraNix.Settings
                 catch (Exception)
                 {
                     PluginContext.Log.Error(Language.EM_MerchantConfigurationCanTBeSaved);
-                    PluginContext.Operations.AddErrorMessage(Language.EM_MerchantConfigurationCanTBeSaved, "NormeRo Service");
+                    PluginContext.Operations.AddErrorMessage(Language.EM_MerchantConfigurationCanTBeSaved, Name.PluginName);
                 }
             }
             else
             {
                 PluginContext.Log.Error(Language.EM_MerchantConfigurationIsEmptyPleaseConfigure);
-                PluginContext.Operations.AddErrorMessage(Language.EM_MerchantConfigurationIsEmptyPleaseConfigure, "NormeRo Service");
+                PluginContext.Operations.AddErrorMessage(Language.EM_MerchantConfigurationIsEmptyPleaseConfigure, Name.PluginName);
             }
         }
         #endregion

@@ -1,5 +1,3 @@
-using Resto.Front.Api.LorraNix.JSON.Requests;
-
 namespace Resto.Front.Api.LorraNix.JSON.Requests
 {
     internal static class Token
